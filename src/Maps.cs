@@ -1,0 +1,16 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+
+namespace Angry_Wizards
+{
+    enum LevelTheme { Goblins, Snakes, Evil }
+    enum TokenType { Gold, FireDiamond, IceDiamond, Key }
+    enum CPUType { Goblin, Orc, Snake, PacMonster, EvilImp, EvilWizard, FireImp, IceImp }
+
+    enum Tile { Tile, Wall }
+}
