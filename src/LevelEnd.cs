@@ -67,13 +67,13 @@ namespace Angry_Wizards
                             Game1.gameMusicCue.Resume();
                             break;
                         case ((int)Buttons.Upgrades):
-                            Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Screens.Shop]);
+                            Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Screens.Upgrades1]);
                             Game1.screenManager.playerIndex = Game1.players[0].PlayerIndex;
                             break;
                         case ((int)Buttons.ReturnToMenu):
                             Hide();
                             Game1.gameState = GameState.Menu;
-                            Game1.screenManager.screens[(int)Angry_Wizards.Screens.Options].Show();
+                            Game1.screenManager.screens[(int)Angry_Wizards.Screens.MainMenu].Show();
                             Game1.menuMusicCue = Game1.soundBank.GetCue("MenuMusic");
                             Game1.menuMusicCue.Play();
                             break;

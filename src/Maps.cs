@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Media;
 
 namespace Angry_Wizards
 {
-    enum LevelTheme { Goblins, Snakes, Evil }
     enum TokenType { Gold, FireDiamond, IceDiamond, Key }
     enum CPUType { Goblin, Orc, Snake, PacMonster, EvilImp, EvilWizard, FireImp, IceImp }
 

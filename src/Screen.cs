@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Storage;
-using Microsoft.Xna.Framework.Net;
 
 namespace Angry_Wizards
 {
@@ -281,7 +280,7 @@ namespace Angry_Wizards
             black.Draw(spriteBatch);
             foreach (var interactivePicture in interactivePictures)
             {
-                if (screenState == ScreenState.TransitionIn
+                if (screenState == ScreenState.Active || screenState == ScreenState.TransitionIn
                     || transition == Transition.None
                     || transition == Transition.SlideComponents)
                 {
@@ -292,7 +291,7 @@ namespace Angry_Wizards
             }
             foreach (var picture in pictures)
             {
-                if (screenState == ScreenState.TransitionIn
+                if (screenState == ScreenState.Active || screenState == ScreenState.TransitionIn
                     || transition == Transition.None
                     || transition == Transition.SlideComponents)
                 {
@@ -303,7 +302,7 @@ namespace Angry_Wizards
             }
             foreach (var interactiveText in interactiveTexts)
             {
-                if (screenState == ScreenState.TransitionIn
+                if (screenState == ScreenState.Active || screenState == ScreenState.TransitionIn
                     || transition == Transition.None
                     || transition == Transition.SlideComponents)
                 {
@@ -314,7 +313,7 @@ namespace Angry_Wizards
             }
             foreach (var interactiveBar in interactiveBars)
             {
-                if (screenState == ScreenState.TransitionIn
+                if (screenState == ScreenState.Active || screenState == ScreenState.TransitionIn
                     || transition == Transition.None
                     || transition == Transition.SlideComponents)
                 {

@@ -629,7 +629,7 @@ namespace Angry_Wizards
             return (float)Math.Sqrt(Math.Pow((pointA.X - pointB.X), 2) + Math.Pow((pointA.Y - pointB.Y), 2));
         }
 
-        public static void PlayEffect(EffectType effectType, Vector2 position, float rotation, float scale, Color tint, float layerDepth)
+        public static void PlayEffect(EffectType effectType, Vector2 position, float rotation, float scale, Color tint, float layerDepth = -1)
         {
             switch(effectType)
             {

@@ -42,7 +42,7 @@ namespace Angry_Wizards
             set
             {
                 base.GridPosition = value;
-                position += new Vector2((float)Math.Cos((MathHelper.PiOver2) * playerIndex), (float)-Math.Sin(MathHelper.PiOver2 * playerIndex)) * Level.MULT / 4; //4 chosen as quarter of level multiplier. 
+                position += new Vector2((float)Math.Cos((MathHelper.PiOver2) * playerIndex), (float)-Math.Sin(MathHelper.PiOver2 * playerIndex)) * Level.TILE_SIZE / 4; //4 chosen as quarter of level multiplier. 
             }
         }
 
@@ -221,12 +221,12 @@ namespace Angry_Wizards
                     switch (imp)
                     {
                         case "FireImp":
-                            imps.Add(new CPU(CPUType.FireImp, new Vector2((float)Math.Cos(MathHelper.ToRadians(i * (360f / numberOfImps))), (float)Math.Sin(MathHelper.ToRadians(i * (360f / numberOfImps)))) * Level.MULT + this.position, level));
+                            imps.Add(new CPU(CPUType.FireImp, new Vector2((float)Math.Cos(MathHelper.ToRadians(i * (360f / numberOfImps))), (float)Math.Sin(MathHelper.ToRadians(i * (360f / numberOfImps)))) * Level.TILE_SIZE + this.position, level));
                             imps[imps.Count - 1].Player = this;
                             ImpsLevel = int.Parse(stats.ReadLine());
                             break;
                         case "IceImp":
-                            imps.Add(new CPU(CPUType.IceImp, new Vector2((float)Math.Cos(MathHelper.ToRadians(i * (360f / numberOfImps))), (float)Math.Sin(MathHelper.ToRadians(i * (360f / numberOfImps)))) * Level.MULT + this.position, level));
+                            imps.Add(new CPU(CPUType.IceImp, new Vector2((float)Math.Cos(MathHelper.ToRadians(i * (360f / numberOfImps))), (float)Math.Sin(MathHelper.ToRadians(i * (360f / numberOfImps)))) * Level.TILE_SIZE + this.position, level));
                             imps[imps.Count - 1].Player = this;
                             ImpsLevel = int.Parse(stats.ReadLine());
                             break;
@@ -381,10 +381,10 @@ namespace Angry_Wizards
             switch (name)
             {
                 case "FireWizard":
-                    imps.Add(new CPU(CPUType.FireImp, new Vector2((float)Math.Cos((float)Game1.random.NextDouble() * MathHelper.TwoPi), (float)Math.Sin((float)Game1.random.NextDouble() * MathHelper.TwoPi)) * Level.MULT + this.position, this.level));
+                    imps.Add(new CPU(CPUType.FireImp, new Vector2((float)Math.Cos((float)Game1.random.NextDouble() * MathHelper.TwoPi), (float)Math.Sin((float)Game1.random.NextDouble() * MathHelper.TwoPi)) * Level.TILE_SIZE + this.position, this.level));
                     break;
                 case "IceWizard":
-                    imps.Add(new CPU(CPUType.IceImp, new Vector2((float)Math.Cos((float)Game1.random.NextDouble() * MathHelper.TwoPi), (float)Math.Sin((float)Game1.random.NextDouble() * MathHelper.TwoPi)) * Level.MULT + this.position, this.level));
+                    imps.Add(new CPU(CPUType.IceImp, new Vector2((float)Math.Cos((float)Game1.random.NextDouble() * MathHelper.TwoPi), (float)Math.Sin((float)Game1.random.NextDouble() * MathHelper.TwoPi)) * Level.TILE_SIZE + this.position, this.level));
                     break;
             }
             imps[imps.Count - 1].Player = this;
