@@ -42,9 +42,10 @@ namespace Angry_Wizards.Tests
 
         const int MAX_WAIT = 3000;
 
-        // Attached once: a game is not disposed (SDL's second start crashes Mesa's GLX here), so SDL and its
-        // virtual pads stay up from one game to the next
+        // A game is neither disposed (SDL's second start crashes Mesa's GLX here) nor finalized: SDL and the
+        // virtual pads, attached once, stay up from one game to the next
         static IntPtr[] pads;
+        static readonly List<Game> games = new List<Game>();
         readonly IEnumerator<object> script;
         readonly List<(int pad, int button, int frame)> releases = new List<(int, int, int)>();
         object waiting;
@@ -68,8 +69,9 @@ namespace Angry_Wizards.Tests
             {
                 for (int button = 0; button < 15; button++)
                     SDL_JoystickSetVirtualButton(pad, button, 0);
+                // Sticks at rest in the middle, triggers at rest at the bottom of their range
                 for (int axis = 0; axis < 6; axis++)
-                    SDL_JoystickSetVirtualAxis(pad, axis, 0);
+                    SDL_JoystickSetVirtualAxis(pad, axis, axis < LeftTrigger ? (short)0 : short.MinValue);
             }
             this.script = script(this).GetEnumerator();
         }
@@ -90,6 +92,7 @@ namespace Angry_Wizards.Tests
             Game1.levelSelected = -1;
 
             Game1 game = new Game1();
+            games.Add(game);
             game.IsFixedTimeStep = false;
             GameRun run = new GameRun(game, script);
             game.Components.Add(run);
@@ -171,6 +174,31 @@ namespace Angry_Wizards.Tests
         {
             SDL_JoystickSetVirtualAxis(pads[pad], axis, value);
             return 4;
+        }
+
+        /// <summary>
+        /// Starts a game at level 1 with these wizards on pads 0, 1, ..., as the character select does, and
+        /// waits until it is under way (paused under the instructions).
+        /// </summary>
+        public static IEnumerable<object> StartGame(params string[] wizards)
+        {
+            Game1.players.Clear();
+            for (int i = 0; i < wizards.Length; i++)
+                Game1.players.Add(new Player(wizards[i], i));
+            Game1.startPlz = true;
+            yield return (Func<bool>)(() => Game1.gameState == GameState.PlayGame);
+        }
+
+        /// <summary>
+        /// Starts a game as StartGame does and plays on from the instructions.
+        /// </summary>
+        public IEnumerable<object> Play(params string[] wizards)
+        {
+            foreach (object step in StartGame(wizards))
+                yield return step;
+            yield return Shown(Screens.Instructions);
+            yield return Tap(0, A);
+            yield return (Func<bool>)(() => !Game1.paused);
         }
 
         /// <summary>
