@@ -177,15 +177,24 @@ namespace Angry_Wizards.Tests
         }
 
         /// <summary>
-        /// Starts a game at level 1 with these wizards on pads 0, 1, ..., as the character select does, and
-        /// waits until it is under way (paused under the instructions).
+        /// From the splash, Start on pad 0, New Game, Start on the other pads, right for an ice wizard, and A:
+        /// waits until the game has started (paused under the instructions at level 1).
         /// </summary>
-        public static IEnumerable<object> StartGame(params string[] wizards)
+        public IEnumerable<object> StartGame(params string[] wizards)
         {
-            Game1.players.Clear();
+            yield return Shown(Screens.Splash);
+            yield return Tap(0, Start);
+            yield return Shown(Screens.MainMenu);
+            yield return Tap(0, A);
+            yield return Shown(Screens.NewGame);
             for (int i = 0; i < wizards.Length; i++)
-                Game1.players.Add(new Player(wizards[i], i));
-            Game1.startPlz = true;
+            {
+                if (i > 0)
+                    yield return Tap(i, Start);
+                if (wizards[i] == "IceWizard")
+                    yield return Tap(i, DPadRight);
+            }
+            yield return Tap(0, A);
             yield return (Func<bool>)(() => Game1.gameState == GameState.PlayGame);
         }
 

@@ -46,7 +46,7 @@ namespace Angry_Wizards.Tests
 
             IEnumerable<object> Script(GameRun run)
             {
-                foreach (object step in GameRun.StartGame("IceWizard"))
+                foreach (object step in run.StartGame("IceWizard"))
                     yield return step;
                 yield return GameRun.Shown(Screens.Instructions);
                 Microsoft.Xna.Framework.Audio.Cue music = Game1.gameMusicCue;
@@ -70,7 +70,7 @@ namespace Angry_Wizards.Tests
 
             IEnumerable<object> Script(GameRun run)
             {
-                foreach (object step in GameRun.StartGame("FireWizard"))
+                foreach (object step in run.StartGame("FireWizard"))
                     yield return step;
                 Level level = Game1.players[0].Level;
                 Assert.Equal(new Point(14, 9), level.GridSize);
@@ -98,7 +98,7 @@ namespace Angry_Wizards.Tests
 
             IEnumerable<object> Script(GameRun run)
             {
-                foreach (object step in GameRun.StartGame("FireWizard"))
+                foreach (object step in run.StartGame("FireWizard"))
                     yield return step;
 
                 Level level = new Level("Test/Path", LevelTheme.Goblins);
