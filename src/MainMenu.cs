@@ -50,6 +50,7 @@ namespace Angry_Wizards
                         case (int)Buttons.NewGame:
                             Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Screens.NewGame]);
                             Game1.gameState = GameState.NewGame;
+                            Game1.levelSelected = -1;
                             for (int i = 0; i < 4; i++)
                             {
                                 Game1.screenManager.pressStart[i] = false;
