@@ -177,14 +177,23 @@ namespace Angry_Wizards.Tests
         }
 
         /// <summary>
+        /// From the splash, Start on pad 0 opens the main menu.
+        /// </summary>
+        public IEnumerable<object> ToMainMenu()
+        {
+            yield return Shown(Screens.Splash);
+            yield return Tap(0, Start);
+            yield return Shown(Screens.MainMenu);
+        }
+
+        /// <summary>
         /// From the splash, Start on pad 0, New Game, Start on the other pads, right for an ice wizard, and A:
         /// waits until the game has started (paused under the instructions at level 1).
         /// </summary>
         public IEnumerable<object> StartGame(params string[] wizards)
         {
-            yield return Shown(Screens.Splash);
-            yield return Tap(0, Start);
-            yield return Shown(Screens.MainMenu);
+            foreach (object step in ToMainMenu())
+                yield return step;
             yield return Tap(0, A);
             yield return Shown(Screens.NewGame);
             for (int i = 0; i < wizards.Length; i++)
@@ -210,12 +219,17 @@ namespace Angry_Wizards.Tests
             yield return (Func<bool>)(() => !Game1.paused);
         }
 
+        public static Screen Screen(Screens screen)
+        {
+            return Game1.screenManager.screens[(int)screen];
+        }
+
         /// <summary>
         /// Waits until the screen is shown and takes input.
         /// </summary>
         public static Func<bool> Shown(Screens screen)
         {
-            return () => Game1.screenManager.screens[(int)screen].Active && Game1.screenManager.screens[(int)screen].ScreenState == ScreenState.Active;
+            return () => Screen(screen).Active && Screen(screen).ScreenState == ScreenState.Active;
         }
     }
 }

@@ -7,11 +7,6 @@ namespace Angry_Wizards.Tests
 {
     public class PauseTests
     {
-        static Screen Screen(Screens screen)
-        {
-            return Game1.screenManager.screens[(int)screen];
-        }
-
         static IEnumerable<object> Pause(GameRun run, int pad)
         {
             yield return run.Tap(pad, GameRun.Start);
@@ -40,7 +35,7 @@ namespace Angry_Wizards.Tests
                 Assert.False(Game1.paused);
                 yield return 20;
                 Assert.True(Game1.players[0].Position.X > position.X);
-                Assert.False(Screen(Screens.GamePause).Active);
+                Assert.False(GameRun.Screen(Screens.GamePause).Active);
             }
         }
 
@@ -72,7 +67,7 @@ namespace Angry_Wizards.Tests
                 yield return run.Tap(0, GameRun.A);
                 yield return GameRun.Shown(Screens.MainMenu);
                 Assert.Equal(GameState.Menu, Game1.gameState);
-                Assert.False(Screen(Screens.GamePause).Active);
+                Assert.False(GameRun.Screen(Screens.GamePause).Active);
             }
         }
 

@@ -19,16 +19,8 @@ namespace Angry_Wizards.Tests
 
             IEnumerable<object> Script(GameRun run)
             {
-                foreach (object step in StartTests.ToMainMenu(run))
+                foreach (object step in run.StartGame("FireWizard", "IceWizard"))
                     yield return step;
-                yield return run.Tap(0, GameRun.A);
-                yield return GameRun.Shown(Screens.NewGame);
-                yield return run.Tap(1, GameRun.Start);
-                yield return run.Tap(1, GameRun.DPadRight);
-                Assert.Equal("", Game1.screenManager.screens[(int)Screens.NewGame].InteractiveTexts[1].Text);
-                Assert.Equal("Press Start", Game1.screenManager.screens[(int)Screens.NewGame].InteractiveTexts[2].Text);
-                yield return run.Tap(0, GameRun.A);
-                yield return Until(() => Game1.gameState == GameState.PlayGame);
 
                 Assert.Equal(0, Game1.currentLevel);
                 Assert.Collection(Game1.players,
@@ -55,7 +47,7 @@ namespace Angry_Wizards.Tests
                 yield return run.Tap(0, GameRun.A);
                 Assert.False(Game1.paused);
                 Assert.NotSame(music, Game1.gameMusicCue);
-                yield return Until(() => !Game1.screenManager.screens[(int)Screens.Instructions].Active);
+                yield return Until(() => !GameRun.Screen(Screens.Instructions).Active);
                 Vector2 start = Game1.players[0].Position;
                 yield return run.Axis(0, GameRun.LeftX, 32000);
                 yield return 20;

@@ -8,11 +8,6 @@ namespace Angry_Wizards.Tests
 {
     public class ProgressTests
     {
-        static Screen Screen(Screens screen)
-        {
-            return Game1.screenManager.screens[(int)screen];
-        }
-
         static IEnumerable<object> ToTheExit(Player wizard)
         {
             wizard.Position = new Vector2(wizard.Level.ExitBounds.Center.X, wizard.Level.ExitBounds.Center.Y);
@@ -33,7 +28,7 @@ namespace Angry_Wizards.Tests
                 foreach (object step in ToTheExit(wizard))
                     yield return step;
                 Assert.False(Game1.paused);
-                Assert.False(Screen(Screens.LevelEnd).Active);
+                Assert.False(GameRun.Screen(Screens.LevelEnd).Active);
 
                 level.Open = true;
                 yield return GameRun.Shown(Screens.LevelEnd);
@@ -64,20 +59,20 @@ namespace Angry_Wizards.Tests
                 wizard.Level.Open = true;
                 foreach (object step in ToTheExit(wizard))
                     yield return step;
-                Assert.False(Screen(Screens.LevelEnd).Active);
+                Assert.False(GameRun.Screen(Screens.LevelEnd).Active);
                 yield return GameRun.Shown(Screens.GameEnd);
                 yield return run.Tap(0, GameRun.A);
                 yield return GameRun.Shown(Screens.MainMenu);
-                Assert.Equal(Color.White, Screen(Screens.MainMenu).InteractiveTexts[1].Tint);
+                Assert.Equal(Color.White, GameRun.Screen(Screens.MainMenu).InteractiveTexts[1].Tint);
             }
 
             IEnumerable<object> StartAgain(GameRun run)
             {
                 yield return GameRun.Shown(Screens.Splash);
-                Assert.Equal(Color.Gray, Screen(Screens.MainMenu).InteractiveTexts[1].Tint);
+                Assert.Equal(Color.Gray, GameRun.Screen(Screens.MainMenu).InteractiveTexts[1].Tint);
                 yield return run.Tap(0, GameRun.Start);
                 yield return GameRun.Shown(Screens.MainMenu);
-                Assert.Equal(Color.White, Screen(Screens.MainMenu).InteractiveTexts[1].Tint);
+                Assert.Equal(Color.White, GameRun.Screen(Screens.MainMenu).InteractiveTexts[1].Tint);
                 yield return run.Tap(0, GameRun.DPadDown);
                 yield return run.Tap(0, GameRun.A);
                 yield return GameRun.Shown(Screens.SelectLevel);
@@ -108,7 +103,7 @@ namespace Angry_Wizards.Tests
 
                 Assert.Equal(7, Game1.currentLevel);
                 Assert.False(Game1.paused);
-                Assert.False(Screen(Screens.Instructions).Active);
+                Assert.False(GameRun.Screen(Screens.Instructions).Active);
                 Assert.Equal(-1, Game1.levelSelected);
                 Assert.Equal(new[] { "FireWizard", "IceWizard" }, Game1.players.ConvertAll(player => player.Name));
                 foreach (Player wizard in Game1.players)
@@ -123,7 +118,7 @@ namespace Angry_Wizards.Tests
 
         static IEnumerable<object> ToSelectLevel(GameRun run)
         {
-            foreach (object step in StartTests.ToMainMenu(run))
+            foreach (object step in run.ToMainMenu())
                 yield return step;
             yield return run.Tap(0, GameRun.DPadDown);
             yield return run.Tap(0, GameRun.A);

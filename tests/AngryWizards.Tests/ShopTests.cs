@@ -6,11 +6,6 @@ namespace Angry_Wizards.Tests
 {
     public class ShopTests
     {
-        static Screen Screen(Screens screen)
-        {
-            return Game1.screenManager.screens[(int)screen];
-        }
-
         /// <summary>
         /// Plays level 1 with these wizards, ends it on its open exit and opens the first shop from LevelEnd.
         /// </summary>
@@ -28,7 +23,7 @@ namespace Angry_Wizards.Tests
 
         static IEnumerable<object> Select(GameRun run, int index)
         {
-            while (Screen(Screens.Upgrades1).SelectedIndex != index)
+            while (GameRun.Screen(Screens.Upgrades1).SelectedIndex != index)
             {
                 yield return run.Tap(0, GameRun.DPadDown);
                 yield return 10;
@@ -44,7 +39,7 @@ namespace Angry_Wizards.Tests
             {
                 foreach (object step in ToShop(run, "FireWizard", "IceWizard"))
                     yield return step;
-                Screen shop = Screen(Screens.Upgrades1);
+                Screen shop = GameRun.Screen(Screens.Upgrades1);
                 Assert.Equal(new[] { "Player 1", "Hitpoints: 200", "0", "0", "Imps: 0" }, shop.InteractiveTexts.GetRange(0, 5).ConvertAll(text => text.Text));
                 Assert.Equal((255f, 0f), (shop.Pictures[0].Opacity, shop.Pictures[1].Opacity));
                 Assert.Equal(new[] { 1, 1, 1, 0, 0, 0 }, shop.InteractiveBars.ConvertAll(bar => bar.Value));
@@ -53,13 +48,13 @@ namespace Angry_Wizards.Tests
                 yield return run.Tap(0, GameRun.B);
                 yield return GameRun.Shown(Screens.Upgrades2);
                 Assert.Equal(1, Game1.screenManager.playerIndex);
-                shop = Screen(Screens.Upgrades2);
+                shop = GameRun.Screen(Screens.Upgrades2);
                 Assert.Equal("Player 2", shop.InteractiveTexts[0].Text);
                 Assert.Equal((0f, 255f), (shop.Pictures[0].Opacity, shop.Pictures[1].Opacity));
 
                 yield return run.Tap(1, GameRun.Back);
                 yield return GameRun.Shown(Screens.LevelEnd);
-                Assert.False(Screen(Screens.Upgrades2).Active);
+                Assert.False(GameRun.Screen(Screens.Upgrades2).Active);
             }
         }
 
@@ -78,8 +73,8 @@ namespace Angry_Wizards.Tests
                     yield return step;
                 yield return run.Tap(0, GameRun.A);
                 Assert.Equal((80, 2), (wizard.Gold, wizard.Spells[0].CurrentLevel));
-                Assert.Equal(2, Screen(Screens.Upgrades1).InteractiveBars[2].Value);
-                Assert.Equal("80", Screen(Screens.Upgrades1).InteractiveTexts[2].Text);
+                Assert.Equal(2, GameRun.Screen(Screens.Upgrades1).InteractiveBars[2].Value);
+                Assert.Equal("80", GameRun.Screen(Screens.Upgrades1).InteractiveTexts[2].Text);
 
                 foreach (object step in Select(run, 4))
                     yield return step;
@@ -126,11 +121,11 @@ namespace Angry_Wizards.Tests
                 Player wizard = Game1.players[0];
                 wizard.Gold = 30;
                 yield return run.Tap(0, GameRun.DPadUp);
-                Assert.Equal(0, Screen(Screens.Upgrades1).SelectedIndex);
+                Assert.Equal(0, GameRun.Screen(Screens.Upgrades1).SelectedIndex);
                 yield return run.Tap(0, GameRun.A);
                 Assert.Equal(0, wizard.Gold);
                 Assert.Single(wizard.Imps);
-                Assert.Equal("Imps: 1", Screen(Screens.Upgrades1).InteractiveTexts[4].Text);
+                Assert.Equal("Imps: 1", GameRun.Screen(Screens.Upgrades1).InteractiveTexts[4].Text);
 
                 yield return run.Tap(0, GameRun.B);
                 yield return GameRun.Shown(Screens.LevelEnd);

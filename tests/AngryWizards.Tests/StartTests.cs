@@ -6,18 +6,6 @@ namespace Angry_Wizards.Tests
 {
     public class StartTests
     {
-        internal static IEnumerable<object> ToMainMenu(GameRun run)
-        {
-            yield return GameRun.Shown(Screens.Splash);
-            yield return run.Tap(0, GameRun.Start);
-            yield return GameRun.Shown(Screens.MainMenu);
-        }
-
-        static Screen Screen(Screens screen)
-        {
-            return Game1.screenManager.screens[(int)screen];
-        }
-
         [Fact]
         public void StartOnTheSplashOpensTheMainMenu()
         {
@@ -27,7 +15,7 @@ namespace Angry_Wizards.Tests
             {
                 yield return GameRun.Shown(Screens.Logo);
                 yield return GameRun.Shown(Screens.Splash);
-                Assert.False(Screen(Screens.MainMenu).Active);
+                Assert.False(GameRun.Screen(Screens.MainMenu).Active);
                 yield return run.Tap(1, GameRun.Start);
                 yield return GameRun.Shown(Screens.MainMenu);
                 Assert.Equal(GameState.Menu, Game1.gameState);
@@ -42,15 +30,15 @@ namespace Angry_Wizards.Tests
 
             IEnumerable<object> Script(GameRun run)
             {
-                foreach (object step in ToMainMenu(run))
+                foreach (object step in run.ToMainMenu())
                     yield return step;
                 yield return run.Tap(0, GameRun.DPadDown);
                 yield return run.Tap(0, GameRun.A);
                 yield return GameRun.Shown(Screens.Credits);
-                Assert.False(Screen(Screens.MainMenu).Active);
+                Assert.False(GameRun.Screen(Screens.MainMenu).Active);
                 yield return run.Tap(0, GameRun.B);
                 yield return GameRun.Shown(Screens.MainMenu);
-                Assert.False(Screen(Screens.Credits).Active);
+                Assert.False(GameRun.Screen(Screens.Credits).Active);
             }
         }
 
@@ -61,23 +49,23 @@ namespace Angry_Wizards.Tests
 
             IEnumerable<object> Script(GameRun run)
             {
-                foreach (object step in ToMainMenu(run))
+                foreach (object step in run.ToMainMenu())
                     yield return step;
                 yield return run.Tap(0, GameRun.DPadDown);
-                Assert.Equal(2, Screen(Screens.MainMenu).SelectedIndex);
+                Assert.Equal(2, GameRun.Screen(Screens.MainMenu).SelectedIndex);
                 yield return 20;
                 yield return run.Tap(0, GameRun.DPadUp);
-                Assert.Equal(0, Screen(Screens.MainMenu).SelectedIndex);
+                Assert.Equal(0, GameRun.Screen(Screens.MainMenu).SelectedIndex);
                 yield return 20;
                 yield return run.Tap(0, GameRun.DPadUp);
                 yield return 20;
                 yield return run.Tap(0, GameRun.DPadUp);
-                Assert.Equal("Purchase", Screen(Screens.MainMenu).InteractiveTexts[3].Text);
-                Assert.Equal(3, Screen(Screens.MainMenu).SelectedIndex);
+                Assert.Equal("Purchase", GameRun.Screen(Screens.MainMenu).InteractiveTexts[3].Text);
+                Assert.Equal(3, GameRun.Screen(Screens.MainMenu).SelectedIndex);
                 yield return run.Tap(0, GameRun.A);
                 yield return 200;
                 Assert.True(Guide.IsTrialMode);
-                Assert.Equal(ScreenState.Active, Screen(Screens.MainMenu).ScreenState);
+                Assert.Equal(ScreenState.Active, GameRun.Screen(Screens.MainMenu).ScreenState);
                 Assert.Single(Game1.screenManager.screens, screen => screen.Active);
             }
         }
@@ -89,10 +77,10 @@ namespace Angry_Wizards.Tests
 
             IEnumerable<object> Script(GameRun run)
             {
-                foreach (object step in ToMainMenu(run))
+                foreach (object step in run.ToMainMenu())
                     yield return step;
                 yield return run.Tap(0, GameRun.DPadUp);
-                Assert.Equal(4, Screen(Screens.MainMenu).SelectedIndex);
+                Assert.Equal(4, GameRun.Screen(Screens.MainMenu).SelectedIndex);
                 yield return run.Tap(0, GameRun.A);
                 yield return (System.Func<bool>)(() => false);
             }
