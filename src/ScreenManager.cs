@@ -24,6 +24,10 @@ namespace Angry_Wizards
         GamePadState[] previousGamePadState;
         Dictionary<Screen, Screen> screenChanges;
 
+        // A shop's pictures of the fire wizard and, beside each, the ice wizard's
+        static readonly int[] firePictures = { 0, 3, 6, 10, 12, 14, 16, 19 };
+        static readonly int[] icePictures = { 1, 4, 7, 11, 13, 15, 17, 20 };
+
         public ScreenManager(Game game)
             : base(game)
         {
@@ -301,9 +305,6 @@ namespace Angry_Wizards
             Player player = Game1.players[shop];
             bool ice = player.Name == "IceWizard";
 
-            // The fire wizard's pictures are the even ones of each pair, the ice wizard's the odd ones
-            int[] firePictures = { 0, 3, 6, 10, 12, 14, 16, 19 };
-            int[] icePictures = { 1, 4, 7, 11, 13, 15, 17, 20 };
             for (int i = 0; i < firePictures.Length; i++)
             {
                 screen.Pictures[firePictures[i]].Opacity = ice ? 0 : 255;

@@ -8,7 +8,7 @@ namespace Angry_Wizards.Tests
 {
     public class ProgressTests
     {
-        static IEnumerable<object> ToTheExit(Player wizard)
+        internal static IEnumerable<object> ToTheExit(Player wizard)
         {
             wizard.Position = new Vector2(wizard.Level.ExitBounds.Center.X, wizard.Level.ExitBounds.Center.Y);
             yield return 30;

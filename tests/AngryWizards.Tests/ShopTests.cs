@@ -13,9 +13,9 @@ namespace Angry_Wizards.Tests
         {
             foreach (object step in run.Play(wizards))
                 yield return step;
-            Level level = Game1.players[0].Level;
-            level.Open = true;
-            Game1.players[0].Position = new Vector2(level.ExitBounds.Center.X, level.ExitBounds.Center.Y);
+            Game1.players[0].Level.Open = true;
+            foreach (object step in ProgressTests.ToTheExit(Game1.players[0]))
+                yield return step;
             yield return GameRun.Shown(Screens.LevelEnd);
             yield return run.Tap(0, GameRun.A);
             yield return GameRun.Shown(Screens.Upgrades1);
