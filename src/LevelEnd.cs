@@ -50,7 +50,6 @@ namespace Angry_Wizards
                             }
                         }
                         Game1.RemovePlayer(Game1.players[i]);
-                        i--;
                     }
                 }
 

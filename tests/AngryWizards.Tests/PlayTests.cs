@@ -112,6 +112,12 @@ namespace Angry_Wizards.Tests
                 Assert.True(near.Hitpoints < near.MaxHitpoints);
                 Assert.Equal(boxedStart, boxed.Position);
                 Assert.Equal(boxedIn.MaxHitpoints, boxedIn.Hitpoints);
+
+                // The estimate adds the distances along both axes, also when they go opposite ways
+                Node node = new Node(new Point(5, 5), new Point(4, 6), new Point(), true);
+                Assert.Equal(20, node.H);
+                node.CalculateH(new Point(6, 4));
+                Assert.Equal(20, node.H);
             }
         }
 

@@ -45,7 +45,7 @@ namespace Angry_Wizards
         public Node(Microsoft.Xna.Framework.Point position, Microsoft.Xna.Framework.Point target, Microsoft.Xna.Framework.Point startPoint, bool walkable)
         {
             this.position = position;
-            h = Math.Abs(target.X - position.X + (target.Y - position.Y))*10;
+            h = (Math.Abs(target.X - position.X) + Math.Abs(target.Y - position.Y))*10;
             parent = null;
             this.walkable = walkable;
         }
@@ -61,7 +61,7 @@ namespace Angry_Wizards
 
         public void CalculateH(Microsoft.Xna.Framework.Point target)
         {
-            h = Math.Abs(target.X - position.X + (target.Y - position.Y)) * 10;
+            h = (Math.Abs(target.X - position.X) + Math.Abs(target.Y - position.Y)) * 10;
         }
 
         public void CalculateF()
