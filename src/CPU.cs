@@ -393,7 +393,7 @@ namespace Angry_Wizards
                             }
                         }
                     }
-                    Update(new Rectangle(-100000, -100000, level.GridSize.X * 250 * 200, level.GridSize.Y * 250 * 200));
+                    Update(new Rectangle(-100000, -100000, level.GridSize.X * Level.TILE_SIZE * 200, level.GridSize.Y * Level.TILE_SIZE * 200));
                 }
                 else
                 {
@@ -529,7 +529,7 @@ namespace Angry_Wizards
                             parentIndex = -1;
                         }
                     }
-                    Update(new Rectangle(-100000, -100000, level.GridSize.X * 250 * 200, level.GridSize.Y * 250 * 200));
+                    Update(new Rectangle(-100000, -100000, level.GridSize.X * Level.TILE_SIZE * 200, level.GridSize.Y * Level.TILE_SIZE * 200));
                 }
             }
 
@@ -549,7 +549,7 @@ namespace Angry_Wizards
 
         public void SetDestination(Vector2 destination)
         {
-            PathFinding(new Point((int)(destination.X / 250), (int)(destination.Y / 250)), level.GridSize, level.Grid, Level.GetCoordinates(position));
+            PathFinding(new Point((int)(destination.X / Level.TILE_SIZE), (int)(destination.Y / Level.TILE_SIZE)), level.GridSize, level.Grid, Level.GetCoordinates(position));
         }
 
         private void SetVelocity()

@@ -70,9 +70,9 @@ namespace Angry_Wizards{
 
         public virtual Point GridPosition
         {
-            get { return new Point((int)(position.X / 250), (int)(position.Y / 250)); }
+            get { return new Point((int)(position.X / Level.TILE_SIZE), (int)(position.Y / Level.TILE_SIZE)); }
 
-            set { position = new Vector2((value.X * 250) + 125, (value.Y * 250) + 125); }
+            set { position = new Vector2((value.X * Level.TILE_SIZE) + 125, (value.Y * Level.TILE_SIZE) + 125); }
         }
 
         public bool Side
@@ -122,7 +122,7 @@ namespace Angry_Wizards{
                     break;
             }
 
-            layerDepth = (position.Y + frameSize.Y / 2) / (250 * level.GridSize.Y);
+            layerDepth = (position.Y + frameSize.Y / 2) / (Level.TILE_SIZE * level.GridSize.Y);
             if (layerDepth >= 0.98f)
                 layerDepth = 0.95f;
         }

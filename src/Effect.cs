@@ -109,7 +109,7 @@ namespace Angry_Wizards
             active = true;
             this.position = position;
             if (layerDepth == -1)
-                this.layerDepth = (position.Y + 10) / (gridSize * 250);
+                this.layerDepth = (position.Y + 10) / (gridSize * Level.TILE_SIZE);
             else
                 this.layerDepth = layerDepth;
         }

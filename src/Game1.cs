@@ -866,13 +866,13 @@ namespace Angry_Wizards
 
             if(-offset.X <= -titleSafeArea.X)
                 offset.X = titleSafeArea.X;
-            else if(-offset.X + titleSafeArea.X + titleSafeArea.Width >= 250 * levels[currentLevel].GridSize.X)
-                offset.X = -(250 * levels[currentLevel].GridSize.X) + titleSafeArea.X + titleSafeArea.Width;
+            else if(-offset.X + titleSafeArea.X + titleSafeArea.Width >= Level.TILE_SIZE * levels[currentLevel].GridSize.X)
+                offset.X = -(Level.TILE_SIZE * levels[currentLevel].GridSize.X) + titleSafeArea.X + titleSafeArea.Width;
 
             if(-offset.Y <= -titleSafeArea.Y)
                 offset.Y = titleSafeArea.Y;
-            else if(-offset.Y + titleSafeArea.Y + titleSafeArea.Height >= 250 * levels[currentLevel].GridSize.Y)
-                offset.Y = -(250 * levels[currentLevel].GridSize.Y) + titleSafeArea.Y + titleSafeArea.Height;
+            else if(-offset.Y + titleSafeArea.Y + titleSafeArea.Height >= Level.TILE_SIZE * levels[currentLevel].GridSize.Y)
+                offset.Y = -(Level.TILE_SIZE * levels[currentLevel].GridSize.Y) + titleSafeArea.Y + titleSafeArea.Height;
         }
 
         private void UpdateGameInterface()
@@ -1098,8 +1098,8 @@ namespace Angry_Wizards
 
                 if(streamReader.ReadLine() == "true")
                 {
-                    screenManager.screens[6].InteractiveTexts[1].OldTint = Color.White;
-                    screenManager.screens[6].InteractiveTexts[1].Tint = Color.White;
+                    screenManager.screens[(int)Screens.MainMenu].InteractiveTexts[1].OldTint = Color.White;
+                    screenManager.screens[(int)Screens.MainMenu].InteractiveTexts[1].Tint = Color.White;
                 }
 
                 streamReader.Close();

@@ -22,16 +22,16 @@ namespace Angry_Wizards
         {
             if (screenState == ScreenState.Active)
             {
-                if (Game1.screenManager.screens[6].InteractiveTexts[1].OldTint == Color.Gray)
+                if (Game1.screenManager.screens[(int)Screens.MainMenu].InteractiveTexts[1].OldTint == Color.Gray)
                 {
-                    Game1.screenManager.screens[6].InteractiveTexts[1].OldTint = Color.White;
-                    Game1.screenManager.screens[6].InteractiveTexts[1].Tint = Color.White;
+                    Game1.screenManager.screens[(int)Screens.MainMenu].InteractiveTexts[1].OldTint = Color.White;
+                    Game1.screenManager.screens[(int)Screens.MainMenu].InteractiveTexts[1].Tint = Color.White;
                 }
                 if (gamePadState.Buttons.A == ButtonState.Pressed && previousGamePadState.Buttons.A == ButtonState.Released)
                 {
                     Hide();
                     Game1.gameState = GameState.Menu;
-                    Game1.screenManager.screens[6].Show();
+                    Game1.screenManager.screens[(int)Screens.MainMenu].Show();
                     Game1.menuMusicCue = Game1.soundBank.GetCue("MenuMusic");
                     Game1.menuMusicCue.Play();
                     Game1.soundBank.PlayCue("MenuSelectSound");

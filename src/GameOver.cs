@@ -88,9 +88,9 @@ namespace Angry_Wizards
         {
             iterations++;
             //Move down
-            if ((iterations >= 14 * (1 / (-gamePadState.ThumbSticks.Left.Y))
+            if ((iterations >= CHANGE_SELECTION_TIME * (1 / (-gamePadState.ThumbSticks.Left.Y))
                 && gamePadState.ThumbSticks.Left.Y < -0.1)
-                || iterations >= 14 && (gamePadState.DPad.Down == ButtonState.Pressed))
+                || iterations >= CHANGE_SELECTION_TIME && (gamePadState.DPad.Down == ButtonState.Pressed))
             {
                 iterations = 0;
                 if (this.selectedIndex < this.interactiveTexts.Count() - 1)
@@ -106,9 +106,9 @@ namespace Angry_Wizards
                 Game1.soundBank.PlayCue("MenuSelectSound");
             }
             //Move up
-            if ((iterations >= 14 * (1 / gamePadState.ThumbSticks.Left.Y)
+            if ((iterations >= CHANGE_SELECTION_TIME * (1 / gamePadState.ThumbSticks.Left.Y)
                 && gamePadState.ThumbSticks.Left.Y > 0.1)
-                || iterations >= 14 && (gamePadState.DPad.Up == ButtonState.Pressed))
+                || iterations >= CHANGE_SELECTION_TIME && (gamePadState.DPad.Up == ButtonState.Pressed))
             {
                 iterations = 0;
                 if (this.selectedIndex > 0)

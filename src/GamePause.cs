@@ -53,7 +53,7 @@ namespace Angry_Wizards
         void SelectButton(GamePadState gamePadState, GamePadState previousGamePadState)
         {
             iterations++;
-            if ((iterations >= 14 * (1 / -gamePadState.ThumbSticks.Left.Y) && gamePadState.ThumbSticks.Left.Y < -0.1f) || (iterations >= 14 && gamePadState.DPad.Down == ButtonState.Pressed))
+            if ((iterations >= CHANGE_SELECTION_TIME * (1 / -gamePadState.ThumbSticks.Left.Y) && gamePadState.ThumbSticks.Left.Y < -0.1f) || (iterations >= CHANGE_SELECTION_TIME && gamePadState.DPad.Down == ButtonState.Pressed))
             {
                 iterations = 0;
                 if (selectedIndex < interactiveTexts.Count - 1)
@@ -68,7 +68,7 @@ namespace Angry_Wizards
                 }
                 Game1.soundBank.PlayCue("MenuSelectSound");
             }
-            if ((iterations >= 14 * (1 / gamePadState.ThumbSticks.Left.Y) && gamePadState.ThumbSticks.Left.Y > 0.1f) || (iterations >= 14 && gamePadState.DPad.Up == ButtonState.Pressed))
+            if ((iterations >= CHANGE_SELECTION_TIME * (1 / gamePadState.ThumbSticks.Left.Y) && gamePadState.ThumbSticks.Left.Y > 0.1f) || (iterations >= CHANGE_SELECTION_TIME && gamePadState.DPad.Up == ButtonState.Pressed))
             {
                 iterations = 0;
                 if (selectedIndex > 0)

@@ -113,7 +113,7 @@ namespace Angry_Wizards
             if (allPlayersOutLives || (allPlayersOutHitpoints && players.Count > 1))
             {
                 Game1.paused = true;
-                Game1.screenManager.screens[11].Show();
+                Game1.screenManager.screens[(int)Screens.GameOver].Show();
             }
 
             foreach (CPU CPU in CPUs)
@@ -283,7 +283,7 @@ namespace Angry_Wizards
                 imp.Level = this;
             for (int i = 0; i < player.Imps.Count; i++)
             {
-                player.Imps[i].Position = new Vector2((float)Math.Cos(MathHelper.ToRadians(i * (360.0f / player.Imps.Count))), (float)Math.Sin(MathHelper.ToRadians(i * (360.0f / player.Imps.Count)))) * 250 + player.Position;
+                player.Imps[i].Position = new Vector2((float)Math.Cos(MathHelper.ToRadians(i * (360.0f / player.Imps.Count))), (float)Math.Sin(MathHelper.ToRadians(i * (360.0f / player.Imps.Count)))) * Level.TILE_SIZE + player.Position;
                 player.Imps[i].ErasePath();
                 player.Imps[i].EnemyIndex = -1;
             }

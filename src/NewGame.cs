@@ -44,7 +44,7 @@ namespace Angry_Wizards
                 if ((gamePadState.Buttons.B == ButtonState.Pressed && previousGamePadState.Buttons.B == ButtonState.Released)
                     || (gamePadState.Buttons.Back == ButtonState.Pressed && previousGamePadState.Buttons.Back == ButtonState.Released))
                 {
-                    Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[6]);
+                    Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Screens.MainMenu]);
                 }
                 if (gamePadState.Buttons.A == ButtonState.Pressed && previousGamePadState.Buttons.A == ButtonState.Released)
                 {
@@ -67,7 +67,7 @@ namespace Angry_Wizards
                         }
                     }
                     Game1.startPlz = true;
-                    Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[10]);
+                    Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Screens.EmptyScreen]);
                     Game1.paused = false;
                 }
             }

@@ -108,27 +108,27 @@ namespace Angry_Wizards{
                                     {
                                         case "FireballImp":
                                         case "Fireball_Small":
-                                            Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White);
+                                            Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White);
                                             break;
                                         case "Fireball":
-                                            Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1.5f, Color.White);
+                                            Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1.5f, Color.White);
                                             break;
                                         case "IceBolt":
-                                            Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1.5f, Color.White);
+                                            Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1.5f, Color.White);
                                             break;
                                         case "IceballImp":
                                         case "IceBolt_Small":
-                                            Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White);
+                                            Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White);
                                             break;
                                         case "FrostBlast":
-                                            Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 2f, Color.White);
+                                            Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 2f, Color.White);
                                             break;
 
                                         case "GreenBall":
-                                            Game1.PlayEffect(EffectType.Green, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White);
+                                            Game1.PlayEffect(EffectType.Green, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White);
                                             break;
                                         case "GreenBlast":
-                                            Game1.PlayEffect(EffectType.Green, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1.5f, Color.White);
+                                            Game1.PlayEffect(EffectType.Green, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1.5f, Color.White);
                                             break;
                                     }
                                 }
@@ -157,30 +157,30 @@ namespace Angry_Wizards{
                                 {
                                     case "FireballImp":
                                     case "Fireball_Small":
-                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White, 0.999f);
                                         c.Hitpoints -= damage;
                                         break;
                                     case "Fireball":
-                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1.5f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1.5f, Color.White, 0.999f);
                                         c.Hitpoints -= damage;
                                         break;
                                     case "IceBolt":
-                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1.5f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1.5f, Color.White, 0.999f);
                                         c.Hitpoints -= damage;
                                         break;
                                     case "IceballImp":
                                     case "IceBolt_Small":
-                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White, 0.999f);
                                         c.Hitpoints -= damage;
                                         break;
                                     case "FrostBlast":
-                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 2f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 2f, Color.White, 0.999f);
                                         c.Freeze(damage);
                                         break;
                                 }
 
                                 if (!(c.Hitpoints > 0))
-                                    Game1.PlayEffect(EffectType.Death, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 0.8f, Color.White);
+                                    Game1.PlayEffect(EffectType.Death, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 0.8f, Color.White);
                             }
                         }
 
@@ -200,7 +200,7 @@ namespace Angry_Wizards{
                                 level.Boss.Hitpoints -= damage;
 
                                 if (!(level.Boss.Hitpoints > 0))
-                                    Game1.PlayEffect(EffectType.Death, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White);
+                                    Game1.PlayEffect(EffectType.Death, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White);
 
                                 active = false;
 
@@ -208,20 +208,20 @@ namespace Angry_Wizards{
                                 {
                                     case "FireballImp":
                                     case "Fireball_Small":
-                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White, 0.999f);
                                         break;
                                     case "Fireball":
-                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1.5f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1.5f, Color.White, 0.999f);
                                         break;
                                     case "IceBolt":
-                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1.5f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1.5f, Color.White, 0.999f);
                                         break;
                                     case "IceballImp":
                                     case "IceBolt_Small":
-                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White, 0.999f);
                                         break;
                                     case "FrostBlast":
-                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 2f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 2f, Color.White, 0.999f);
                                         break;
                                 }
                             }
@@ -237,7 +237,7 @@ namespace Angry_Wizards{
 
                                 if (!(c.Hitpoints > 0))
                                 {
-                                    Game1.PlayEffect(EffectType.Death, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 0.8f, Color.White);
+                                    Game1.PlayEffect(EffectType.Death, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 0.8f, Color.White);
                                     c.Lives--;
                                     Game1.respawnTimeLeft = 200;
                                 }
@@ -248,27 +248,27 @@ namespace Angry_Wizards{
                                 {
                                     case "FireballImp":
                                     case "Fireball_Small":
-                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White, 0.999f);
                                         break;
                                     case "Fireball":
-                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1.5f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Fire, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1.5f, Color.White, 0.999f);
                                         break;
                                     case "IceBolt":
-                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1.5f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1.5f, Color.White, 0.999f);
                                         break;
                                     case "IceballImp":
                                     case "IceBolt_Small":
-                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White, 0.999f);
                                         break;
                                     case "FrostBlast":
-                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 2f, Color.White, 0.999f);
+                                        Game1.PlayEffect(EffectType.Ice, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 2f, Color.White, 0.999f);
                                         break;
 
                                     case "GreenBall":
-                                        Game1.PlayEffect(EffectType.Green, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1f, Color.White);
+                                        Game1.PlayEffect(EffectType.Green, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1f, Color.White);
                                         break;
                                     case "GreenBlast":
-                                        Game1.PlayEffect(EffectType.Green, position, (float)Game1.random.NextDouble() * (float)(Math.PI * 2), 1.5f, Color.White);
+                                        Game1.PlayEffect(EffectType.Green, position, (float)Game1.random.NextDouble() * MathHelper.TwoPi, 1.5f, Color.White);
                                         break;
                                 }
                             }
@@ -296,7 +296,7 @@ namespace Angry_Wizards{
             if (active)
             {
                 if (name == "Fireball_Small" || name == "Fireball" || name == "IceBolt" || name == "IceBolt_Small" || name == "FrostBlast" || name == "GreenBall" || name == "GreenBlast" || name == "FireballImp" || name == "IceballImp")
-                    spriteBatch.Draw(texture, position + Game1.offset, null, new Color(255, 255, 255, (int)opacity), rotation, origin, 1, SpriteEffects.None, (position.Y / (250 * level.GridSize.Y)));
+                    spriteBatch.Draw(texture, position + Game1.offset, null, new Color(255, 255, 255, (int)opacity), rotation, origin, 1, SpriteEffects.None, (position.Y / (Level.TILE_SIZE * level.GridSize.Y)));
                 else if (name == "FireBlast")
                     spriteBatch.Draw(texture, position + Game1.offset, null, new Color(tint.R, tint.G, tint.B, (int)opacity), rotation, origin, 1, SpriteEffects.None, 0.99f);
             }

@@ -122,9 +122,9 @@ namespace Angry_Wizards
         {
             iterations++;
             //Move right
-            if ((iterations >= 14 * (1 / gamePadState.ThumbSticks.Left.X)
+            if ((iterations >= CHANGE_SELECTION_TIME * (1 / gamePadState.ThumbSticks.Left.X)
                 && gamePadState.ThumbSticks.Left.X > 0.1)
-                || iterations >= 14 && (gamePadState.DPad.Right == ButtonState.Pressed))
+                || iterations >= CHANGE_SELECTION_TIME && (gamePadState.DPad.Right == ButtonState.Pressed))
             {
                 iterations = 0;
                 if (selectedI < 5)
@@ -134,9 +134,9 @@ namespace Angry_Wizards
                 Game1.soundBank.PlayCue("MenuSelectSound");
             }
             //Move left
-            if ((iterations >= 14 * (1 / (-gamePadState.ThumbSticks.Left.X))
+            if ((iterations >= CHANGE_SELECTION_TIME * (1 / (-gamePadState.ThumbSticks.Left.X))
                 && gamePadState.ThumbSticks.Left.X < -0.1)
-                || iterations >= 14 && (gamePadState.DPad.Left == ButtonState.Pressed))
+                || iterations >= CHANGE_SELECTION_TIME && (gamePadState.DPad.Left == ButtonState.Pressed))
             {
                 iterations = 0;
                 if (selectedI > 0)
@@ -146,9 +146,9 @@ namespace Angry_Wizards
                 Game1.soundBank.PlayCue("MenuSelectSound");
             }
             //Move down
-            if ((iterations >= 14 * (1 / (-gamePadState.ThumbSticks.Left.Y))
+            if ((iterations >= CHANGE_SELECTION_TIME * (1 / (-gamePadState.ThumbSticks.Left.Y))
                 && gamePadState.ThumbSticks.Left.Y < -0.1)
-                || iterations >= 14 && (gamePadState.DPad.Down == ButtonState.Pressed))
+                || iterations >= CHANGE_SELECTION_TIME && (gamePadState.DPad.Down == ButtonState.Pressed))
             {
                 iterations = 0;
                 if (selectedJ < 4)
@@ -158,9 +158,9 @@ namespace Angry_Wizards
                 Game1.soundBank.PlayCue("MenuSelectSound");
             }
             //Move up
-            if ((iterations >= 14 * (1 / gamePadState.ThumbSticks.Left.Y)
+            if ((iterations >= CHANGE_SELECTION_TIME * (1 / gamePadState.ThumbSticks.Left.Y)
                 && gamePadState.ThumbSticks.Left.Y > 0.1)
-                || iterations >= 14 && (gamePadState.DPad.Up == ButtonState.Pressed))
+                || iterations >= CHANGE_SELECTION_TIME && (gamePadState.DPad.Up == ButtonState.Pressed))
             {
                 iterations = 0;
                 if (selectedJ > 0)

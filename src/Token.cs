@@ -21,7 +21,7 @@ namespace Angry_Wizards
 
         public virtual Point GridPosition
         {
-            get { return new Point((int)position.X / 250, (int)position.Y / 250); }
+            get { return new Point((int)position.X / Level.TILE_SIZE, (int)position.Y / Level.TILE_SIZE); }
         }
 
         public bool Active
@@ -60,7 +60,7 @@ namespace Angry_Wizards
                     break;
             }
 
-            layerDepth = position.Y / (gridSize * 250);
+            layerDepth = position.Y / (gridSize * Level.TILE_SIZE);
         }
         public void Draw(SpriteBatch spriteBatch)
         {
@@ -68,7 +68,7 @@ namespace Angry_Wizards
             {
                 if (tokenType == TokenType.FireDiamond || tokenType == TokenType.IceDiamond)
                     iterations++;
-                spriteBatch.Draw(texture, position + new Vector2(0, (float)Math.Sin(MathHelper.ToRadians(iterations * 5)) / (float)(Math.PI / 2) * 5) + Game1.offset + new Vector2(125), null, Color.White, 0, new Vector2(texture.Width / 2, texture.Height / 2), 1f, SpriteEffects.None, layerDepth);
+                spriteBatch.Draw(texture, position + new Vector2(0, (float)Math.Sin(MathHelper.ToRadians(iterations * 5)) / MathHelper.PiOver2 * 5) + Game1.offset + new Vector2(125), null, Color.White, 0, new Vector2(texture.Width / 2, texture.Height / 2), 1f, SpriteEffects.None, layerDepth);
             }
         }
     }

@@ -118,7 +118,7 @@ namespace Angry_Wizards
             iterations++;
 
             //Scroll the selected button down
-            if (iterations >= (14 * (1/-gamePadState.ThumbSticks.Left.Y))  && gamePadState.ThumbSticks.Left.Y < -.1f || (iterations >= 14 && gamePadState.DPad.Down == ButtonState.Pressed))
+            if (iterations >= (CHANGE_SELECTION_TIME * (1/-gamePadState.ThumbSticks.Left.Y))  && gamePadState.ThumbSticks.Left.Y < -.1f || (iterations >= CHANGE_SELECTION_TIME && gamePadState.DPad.Down == ButtonState.Pressed))
             {
                 iterations = 0;
 
@@ -143,7 +143,7 @@ namespace Angry_Wizards
             }
 
             //Scroll the selected button up
-            if (iterations >= (14 * (1/gamePadState.ThumbSticks.Left.Y)) && gamePadState.ThumbSticks.Left.Y > .1f || (iterations >= 14 && gamePadState.DPad.Up == ButtonState.Pressed))
+            if (iterations >= (CHANGE_SELECTION_TIME * (1/gamePadState.ThumbSticks.Left.Y)) && gamePadState.ThumbSticks.Left.Y > .1f || (iterations >= CHANGE_SELECTION_TIME && gamePadState.DPad.Up == ButtonState.Pressed))
             {
                 iterations = 0;
 
