@@ -203,10 +203,10 @@ namespace Angry_Wizards
             {
                 for (int y = 0; y < gridSize.Y; y++)
                 {
-                    string tempString = reader.ReadLine();
+                    string line = reader.ReadLine();
                     for (int x = 0; x < gridSize.X; x++)
                     {
-                        switch (int.Parse(tempString[x].ToString()))
+                        switch (int.Parse(line[x].ToString()))
                         {
                             case 0:
                                 tiles[x, y] = Tile.Tile;
@@ -260,14 +260,14 @@ namespace Angry_Wizards
             reader.Close();
 
             walls = new Rectangle[gridSize.X, gridSize.Y];
-            for (int y = 0; y < gridSize.X; y++)
+            for (int x = 0; x < gridSize.X; x++)
             {
-                for (int x = 0; x < gridSize.Y; x++)
+                for (int y = 0; y < gridSize.Y; y++)
                 {
-                    if (tiles[y, x] == Tile.Wall)
-                        walls[y, x] = new Rectangle((int)GetCoordinates(new Point(y, x)).X, (int)GetCoordinates(new Point(y, x)).Y, TILE_SIZE, TILE_SIZE);
+                    if (tiles[x, y] == Tile.Wall)
+                        walls[x, y] = new Rectangle((int)GetCoordinates(new Point(x, y)).X, (int)GetCoordinates(new Point(x, y)).Y, TILE_SIZE, TILE_SIZE);
                     else
-                        walls[y, x] = new Rectangle(-1, -1, -1, -1);
+                        walls[x, y] = new Rectangle(-1, -1, -1, -1);
                 }
             }
         }

@@ -177,8 +177,8 @@ namespace Angry_Wizards
             int.TryParse(stats.ReadLine(), out numberOfSpells);
             for (int i = 0; i < numberOfSpells; i++)
             {
-                string spaller = stats.ReadLine();
-                switch (spaller)
+                string spell = stats.ReadLine();
+                switch (spell)
                 {
                     case "Fireball":
                         spells.Add(new Spell(SpellType.Fireball, this));

@@ -91,16 +91,16 @@ namespace Angry_Wizards{
 
                 if (name == "Fireball_Small" || name == "Fireball" || name == "IceBolt" || name == "IceBolt_Small" || name == "FrostBlast" || name == "GreenBall" || name == "GreenBlast" || name == "FireballImp" || name == "IceballImp")
                 {
-                    for (int i = -1 + Level.GetCoordinates(position).X; i < 2 + Level.GetCoordinates(position).X; i++)
+                    for (int x = -1 + Level.GetCoordinates(position).X; x < 2 + Level.GetCoordinates(position).X; x++)
                     {
-                        for (int a = -1 + Level.GetCoordinates(position).Y; a < 2 + Level.GetCoordinates(position).Y; a++)
+                        for (int y = -1 + Level.GetCoordinates(position).Y; y < 2 + Level.GetCoordinates(position).Y; y++)
                         {
-                            if (i >= 0 && a >= 0 && i < level.GridSize.X && a < level.GridSize.Y)
+                            if (x >= 0 && y >= 0 && x < level.GridSize.X && y < level.GridSize.Y)
                             {
-                                if (position.X > level.Walls[i, a].Left &&
-                                    position.X < level.Walls[i, a].Right &&
-                                    position.Y > level.Walls[i, a].Top &&
-                                    position.Y < level.Walls[i, a].Bottom)
+                                if (position.X > level.Walls[x, y].Left &&
+                                    position.X < level.Walls[x, y].Right &&
+                                    position.Y > level.Walls[x, y].Top &&
+                                    position.Y < level.Walls[x, y].Bottom)
                                 {
                                     active = false;
 
