@@ -172,7 +172,6 @@ namespace Angry_Wizards
             int.TryParse(stats.ReadLine(), out frameSize.X);
             int.TryParse(stats.ReadLine(), out frameSize.Y);
             int.TryParse(stats.ReadLine(), out iterationsPerFrame);
-            // First part is done!
 
             int.TryParse(stats.ReadLine(), out numberOfSpells);
             for (int i = 0; i < numberOfSpells; i++)
@@ -207,8 +206,6 @@ namespace Angry_Wizards
                 }
                 spells[spells.Count - 1].CurrentLevel = int.Parse(stats.ReadLine());
             }
-
-            //Second part Done!
 
             int.TryParse(stats.ReadLine(), out numberOfImps);
             imps = new List<CPU>();
