@@ -29,7 +29,7 @@ namespace Angry_Wizards
                 if ((gamePadState.Buttons.B == ButtonState.Pressed && previousGamePadState.Buttons.B == ButtonState.Released )||
                     (gamePadState.Buttons.Back == ButtonState.Pressed && previousGamePadState.Buttons.Back == ButtonState.Released))
                 {
-                    Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Angry_Wizards.Screens.MainMenu]);
+                    Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Screens.MainMenu]);
                 }
             }
             base.Update(gamePadState, previousGamePadState);

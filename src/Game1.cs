@@ -552,7 +552,7 @@ namespace Angry_Wizards
                         if(cpu.Hitpoints > 0)
                         {
                             CPUHitpoints.Position = new Vector2(cpu.Position.X, cpu.Position.Y) + offset - new Vector2(75, cpu.FrameSize.Y / 2);
-                            CPUHitpoints.Value = (float)cpu.Hitpoints / (float)cpu.MaxHitpoints;
+                            CPUHitpoints.Value = (float)cpu.Hitpoints / cpu.MaxHitpoints;
                             CPUHitpoints.Draw(spriteBatch);
                         }
                     }
@@ -563,7 +563,7 @@ namespace Angry_Wizards
                         if(levels[currentLevel].Boss.Hitpoints > 0)
                         {
                             CPUHitpoints.Position = new Vector2(levels[currentLevel].Boss.Position.X, levels[currentLevel].Boss.Position.Y) + offset - new Vector2(75, levels[currentLevel].Boss.FrameSize.Y / 2);
-                            CPUHitpoints.Value = (float)levels[currentLevel].Boss.Hitpoints / (float)levels[currentLevel].Boss.MaxHitpoints;
+                            CPUHitpoints.Value = (float)levels[currentLevel].Boss.Hitpoints / levels[currentLevel].Boss.MaxHitpoints;
                             CPUHitpoints.Draw(spriteBatch);
                         }
                     }
@@ -883,7 +883,7 @@ namespace Angry_Wizards
                 {
                     if(players[j].PlayerIndex == interfaceGamePadIndex[i])
                     {
-                        wizardHP[i].Value = (float)players[j].Hitpoints / (float)players[j].MaxHitpoints;
+                        wizardHP[i].Value = (float)players[j].Hitpoints / players[j].MaxHitpoints;
                         wizardGoldCoinsText[i].Text = players[j].Gold.ToString();
                         wizardDiamondsText[i].Text = players[j].Diamonds.ToString();
                     }

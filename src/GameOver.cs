@@ -62,7 +62,7 @@ namespace Angry_Wizards
                         case ((int)Buttons.ReturnToMenu):
                             Hide();
                             Game1.gameState = GameState.Menu;
-                            Game1.screenManager.screens[(int)Angry_Wizards.Screens.MainMenu].Show();
+                            Game1.screenManager.screens[(int)Screens.MainMenu].Show();
                             Game1.menuMusicCue = Game1.soundBank.GetCue("MenuMusic");
                             Game1.menuMusicCue.Play();
                             break;

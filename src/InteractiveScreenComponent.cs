@@ -238,7 +238,7 @@ namespace Angry_Wizards
                     if (active)
                     {
                         spriteBatch.Draw(texture, position, null, new Color((int)(tint.R * opacity / 255f), (int)(tint.G * opacity / 255f), (int)(tint.B * opacity / 255f), (int)opacity), 0, origin, 1f, SpriteEffects.None, layerDepth);
-                        spriteBatch.Draw(frame, position - new Vector2((int)(frame.Width - texture.Width), (int)(frame.Height - texture.Height)) / 2, null, new Color((int)(tint.R * opacity / 255f), (int)(tint.G * opacity / 255f), (int)(tint.B * opacity / 255f), (int)opacity), 0, origin, 1f, SpriteEffects.None, layerDepth - 0.000001f);
+                        spriteBatch.Draw(frame, position - new Vector2(frame.Width - texture.Width, frame.Height - texture.Height) / 2, null, new Color((int)(tint.R * opacity / 255f), (int)(tint.G * opacity / 255f), (int)(tint.B * opacity / 255f), (int)opacity), 0, origin, 1f, SpriteEffects.None, layerDepth - 0.000001f);
                     }
                     else
                         spriteBatch.Draw(texture, position, null, new Color((int)(tint.R * opacity / 255f), (int)(tint.G * opacity / 255f), (int)(tint.B * opacity / 255f), (int)opacity), 0, origin, 1f, SpriteEffects.None, layerDepth);

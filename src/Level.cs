@@ -140,12 +140,12 @@ namespace Angry_Wizards
                         if (y > 0)
                         {
                             if (tiles[x, y - 1] == Tile.Wall)
-                                spriteBatch.Draw(wall_02, new Vector2(x * TILE_SIZE, y * TILE_SIZE - 1) + Game1.offset, null, Color.White, 0f, new Vector2(0, 250), 1f, SpriteEffects.None, (float)(y+1)/(float)(gridSize.Y+1));
+                                spriteBatch.Draw(wall_02, new Vector2(x * TILE_SIZE, y * TILE_SIZE - 1) + Game1.offset, null, Color.White, 0f, new Vector2(0, 250), 1f, SpriteEffects.None, (float)(y+1)/(gridSize.Y+1));
                             else
-                                spriteBatch.Draw(wall_01, new Vector2(x * TILE_SIZE, y * TILE_SIZE) + Game1.offset, null, Color.White, 0f, new Vector2(0, 125), 1f, SpriteEffects.None, (float)(y + 1) / (float)(gridSize.Y + 1));
+                                spriteBatch.Draw(wall_01, new Vector2(x * TILE_SIZE, y * TILE_SIZE) + Game1.offset, null, Color.White, 0f, new Vector2(0, 125), 1f, SpriteEffects.None, (float)(y + 1) / (gridSize.Y + 1));
                         }
                         else
-                            spriteBatch.Draw(wall_01, new Vector2(x * TILE_SIZE, y * TILE_SIZE) + Game1.offset, null, Color.White, 0f, new Vector2(0, 125), 1f, SpriteEffects.None, (float)(y + 1) / (float)(gridSize.Y + 1));
+                            spriteBatch.Draw(wall_01, new Vector2(x * TILE_SIZE, y * TILE_SIZE) + Game1.offset, null, Color.White, 0f, new Vector2(0, 125), 1f, SpriteEffects.None, (float)(y + 1) / (gridSize.Y + 1));
                     }
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework;
 
 namespace Angry_Wizards
 {
@@ -10,7 +11,7 @@ namespace Angry_Wizards
         
         private bool walkable; //Is the node walkable
         private Node parent; // Parent node
-        private Microsoft.Xna.Framework.Point position;
+        private Point position;
 
         public int G
         {
@@ -37,12 +38,12 @@ namespace Angry_Wizards
             set { parent = value; }
         }
 
-        public Microsoft.Xna.Framework.Point Position
+        public Point Position
         {
             get { return position; }
         }
 
-        public Node(Microsoft.Xna.Framework.Point position, Microsoft.Xna.Framework.Point target, Microsoft.Xna.Framework.Point startPoint, bool walkable)
+        public Node(Point position, Point target, Point startPoint, bool walkable)
         {
             this.position = position;
             h = (Math.Abs(target.X - position.X) + Math.Abs(target.Y - position.Y))*10;
@@ -59,7 +60,7 @@ namespace Angry_Wizards
             this.parent = parent;
         }
 
-        public void CalculateH(Microsoft.Xna.Framework.Point target)
+        public void CalculateH(Point target)
         {
             h = (Math.Abs(target.X - position.X) + Math.Abs(target.Y - position.Y)) * 10;
         }

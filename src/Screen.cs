@@ -226,23 +226,23 @@ namespace Angry_Wizards
                 case ScreenState.Hiding:
                     if (background.Opacity > 0)
                     {
-                        background.Opacity -= 255f / (float)timePerTransition;
+                        background.Opacity -= 255f / timePerTransition;
 
                         foreach (var picture in pictures)
                         {
-                            picture.Opacity -= 255f / (float)timePerTransition;
+                            picture.Opacity -= 255f / timePerTransition;
                         }
                         foreach (var picture in interactivePictures)
                         {
-                            picture.Opacity -= 255f / (float)timePerTransition;
+                            picture.Opacity -= 255f / timePerTransition;
                         }
                         foreach (var picture in interactiveTexts)
                         {
-                            picture.Opacity -= 255f / (float)timePerTransition;
+                            picture.Opacity -= 255f / timePerTransition;
                         }
                         foreach (var picture in interactiveBars)
                         {
-                            picture.Opacity -= 255f / (float)timePerTransition;
+                            picture.Opacity -= 255f / timePerTransition;
                         }
                     }
                     else
@@ -375,7 +375,7 @@ namespace Angry_Wizards
             switch (transitionOut)
             {
                 case Transition.FadeToBlack:
-                    black.Opacity += 255f / (float)timePerTransitionOut;
+                    black.Opacity += 255f / timePerTransitionOut;
                     break;
                 case Transition.SlideComponents:
                     offset -= (1.05f) * -(offset - 0.001f);

@@ -44,27 +44,27 @@ namespace Angry_Wizards
                 if ((gamePadState.Buttons.B == ButtonState.Pressed && previousGamePadState.Buttons.B == ButtonState.Released) ||
                     (gamePadState.Buttons.Back == ButtonState.Pressed && previousGamePadState.Buttons.Back == ButtonState.Released))
                 {
-                    Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Angry_Wizards.Screens.MainMenu]);
+                    Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Screens.MainMenu]);
                 }
                 //If A button is pressed
                 if (gamePadState.Buttons.A == ButtonState.Pressed && previousGamePadState.Buttons.A == ButtonState.Released)
                 {
                     //Get level
                     Game1.levelSelected = 6 * selectedJ + selectedI + 1;
-                    Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Angry_Wizards.Screens.NewGame]);
+                    Game1.screenManager.ChangeScreen(this, Game1.screenManager.screens[(int)Screens.NewGame]);
                     Game1.gameState = GameState.NewGame;
 
                     for (int i = 0; i < 4; i++)
                     {
                         Game1.screenManager.pressStart[i] = false;
                         Game1.screenManager.wizard[i] = false;
-                        Game1.screenManager.screens[(int)Angry_Wizards.Screens.NewGame].InteractiveTexts[i].Text = "Press Start";
-                        Game1.screenManager.screens[(int)Angry_Wizards.Screens.NewGame].InteractiveTexts[i].Active = true;
+                        Game1.screenManager.screens[(int)Screens.NewGame].InteractiveTexts[i].Text = "Press Start";
+                        Game1.screenManager.screens[(int)Screens.NewGame].InteractiveTexts[i].Active = true;
                     }
 
                     Game1.screenManager.pressStart[Game1.screenManager.playerIndex] = true;
-                    Game1.screenManager.screens[(int)Angry_Wizards.Screens.NewGame].InteractiveTexts[(int)Game1.screenManager.playerIndex].Text = "";
-                    Game1.screenManager.screens[(int)Angry_Wizards.Screens.NewGame].InteractiveTexts[(int)Game1.screenManager.playerIndex].Active = false;
+                    Game1.screenManager.screens[(int)Screens.NewGame].InteractiveTexts[Game1.screenManager.playerIndex].Text = "";
+                    Game1.screenManager.screens[(int)Screens.NewGame].InteractiveTexts[Game1.screenManager.playerIndex].Active = false;
                     
                     Game1.soundBank.PlayCue("MenuSelectSound");
                 }
