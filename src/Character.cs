@@ -5,8 +5,10 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Storage;
 
-namespace Angry_Wizards{
-    abstract class Character{
+namespace Angry_Wizards
+{
+    abstract class Character
+    {
         protected Vector2 position;
         protected Level level;
 
@@ -190,17 +192,20 @@ namespace Angry_Wizards{
             spriteBatch.Draw(anim, position + Game1.offset, new Rectangle(frame * frameSize.X, 0, frameSize.X, frameSize.Y), tint, 0, new Vector2(frameSize.X / 2, frameSize.Y / 2), 1, SpriteEffects.None, layerDepth);
         }
 
-        private void Move(Rectangle titleSafeArea){
+        private void Move(Rectangle titleSafeArea)
+        {
             bool xWorks = true, yWorks = true;
 
-            if (position.X + velocity.X * speed + Game1.offset.X - frameSize.X / 2 > titleSafeArea.X && position.X + velocity.X * speed + Game1.offset.X + frameSize.X / 2 < titleSafeArea.X + titleSafeArea.Width){
+            if (position.X + velocity.X * speed + Game1.offset.X - frameSize.X / 2 > titleSafeArea.X && position.X + velocity.X * speed + Game1.offset.X + frameSize.X / 2 < titleSafeArea.X + titleSafeArea.Width)
+            {
                 if (!frozen) 
                     position.X += velocity.X * speed;
                 else 
                     position.X += velocity.X * speed / 4;
 
                 Game1.HandleCamera();
-                for (int i = 0; i < Game1.players.Count; i++){
+                for (int i = 0; i < Game1.players.Count; i++)
+                {
                     if (!(Game1.players[i].position.X + Game1.offset.X - Game1.players[i].frameSize.X / 2 > titleSafeArea.X && Game1.players[i].position.X + Game1.offset.X + Game1.players[i].frameSize.X / 2 < titleSafeArea.X + titleSafeArea.Width) && Game1.players[i].hitpoints > 0) 
                         xWorks = false;
                 }
@@ -213,7 +218,8 @@ namespace Angry_Wizards{
                 Game1.HandleCamera();
             }
 
-            if (position.Y + velocity.Y * speed + Game1.offset.Y - frameSize.Y / 2 > titleSafeArea.Y && position.Y + velocity.Y * speed + Game1.offset.Y + (frameSize.Y - frameSize.Y / 2) < titleSafeArea.Y + titleSafeArea.Height){
+            if (position.Y + velocity.Y * speed + Game1.offset.Y - frameSize.Y / 2 > titleSafeArea.Y && position.Y + velocity.Y * speed + Game1.offset.Y + (frameSize.Y - frameSize.Y / 2) < titleSafeArea.Y + titleSafeArea.Height)
+            {
                 if(!frozen)
                     position.Y += velocity.Y * speed;
                 else

@@ -6,8 +6,10 @@ using System.IO;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Storage;
 
-namespace Angry_Wizards{
-    class Projectile    {
+namespace Angry_Wizards
+{
+    class Projectile
+    {
         Vector2 position, origin;
         Texture2D texture;
         float rotation, speed;
@@ -292,7 +294,8 @@ namespace Angry_Wizards{
             }
         }
 
-        public void Draw(SpriteBatch spriteBatch){
+        public void Draw(SpriteBatch spriteBatch)
+        {
             if (active)
             {
                 if (name == "Fireball_Small" || name == "Fireball" || name == "IceBolt" || name == "IceBolt_Small" || name == "FrostBlast" || name == "GreenBall" || name == "GreenBlast" || name == "FireballImp" || name == "IceballImp")
