@@ -51,7 +51,7 @@ namespace Angry_Wizards
             set { player = value; }
         }
 
-        int ENEMY_DETECT_DISTANCE = 600;
+        const int ENEMY_DETECT_DISTANCE = 600;
 
         public CPU (CPUType CPUtype, Vector2 position, Level level)
         {

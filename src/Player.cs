@@ -42,7 +42,7 @@ namespace Angry_Wizards
             set
             {
                 base.GridPosition = value;
-                position += new Vector2((float)Math.Cos((MathHelper.PiOver2) * playerIndex), (float)-Math.Sin(MathHelper.PiOver2 * playerIndex)) * Level.TILE_SIZE / 4; //4 chosen as quarter of level multiplier. 
+                position += new Vector2((float)Math.Cos((MathHelper.PiOver2) * playerIndex), (float)-Math.Sin(MathHelper.PiOver2 * playerIndex)) * Level.TILE_SIZE / 4; //4 chosen as quarter of the tile size.
             }
         }
 
