@@ -549,7 +549,7 @@ namespace Angry_Wizards
 
         public void SetDestination(Vector2 destination)
         {
-            PathFinding(new Point((int)(destination.X / Level.TILE_SIZE), (int)(destination.Y / Level.TILE_SIZE)), level.GridSize, level.Grid, Level.GetCoordinates(position));
+            PathFinding(Level.GetCoordinates(destination), level.GridSize, level.Grid, Level.GetCoordinates(position));
         }
 
         private void SetVelocity()

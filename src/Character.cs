@@ -72,7 +72,7 @@ namespace Angry_Wizards
 
         public virtual Point GridPosition
         {
-            get { return new Point((int)(position.X / Level.TILE_SIZE), (int)(position.Y / Level.TILE_SIZE)); }
+            get { return Level.GetCoordinates(position); }
 
             set { position = new Vector2((value.X * Level.TILE_SIZE) + 125, (value.Y * Level.TILE_SIZE) + 125); }
         }

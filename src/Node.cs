@@ -46,7 +46,7 @@ namespace Angry_Wizards
         public Node(Point position, Point target, Point startPoint, bool walkable)
         {
             this.position = position;
-            h = (Math.Abs(target.X - position.X) + Math.Abs(target.Y - position.Y))*10;
+            CalculateH(target);
             parent = null;
             this.walkable = walkable;
         }
